@@ -87,7 +87,7 @@ namespace GstBase
 
         public void Free()
         {
-            GstBase.Internal.BaseParseFrame.Free(Handle);
+            Handle.Dispose();
             return;
         }
 

@@ -53,15 +53,15 @@ namespace GstBase
         /// Dup copies the string and takes ownership of the copy, while GetStringUtf8 and
         /// PeekStringUtf8 wrap memory still owned by the reader's data.
         /// </summary>
-        public bool DupStringUtf8(out string[] str)
+        public bool DupStringUtf8(out string str)
         {
             
-            GLib.Internal.Utf8StringArrayNullTerminatedOwnedHandle strNative;
+            GLib.Internal.NullableUtf8StringOwnedHandle strNative;
             var result = GstBase.Internal.ByteReader.DupStringUtf8(Handle, out strNative);
             
             // A null native result throws here even when the call returned false, so check for an
             // exception as well as the result.
-            str = ((GLib.Internal.Utf8StringArrayNullTerminatedHandle)strNative).ConvertToStringArray() ?? throw new Exception("Unexpected null value");
+            str = strNative.ConvertToString() ?? throw new Exception("Unexpected null value");
             return result;
         }
 
@@ -222,16 +222,16 @@ namespace GstBase
         }
 
         /// <summary>
-        /// The returned strings still point into the reader's data, so that data must outlive their
+        /// The native string still points into the reader's data, so that data must outlive its
         /// conversion.
         /// </summary>
-        public bool GetStringUtf8(out string[] str)
+        public bool GetStringUtf8(out string str)
         {
             
-            GLib.Internal.Utf8StringArrayNullTerminatedUnownedHandle strNative;
+            GLib.Internal.NullableUtf8StringUnownedHandle strNative;
             var result = GstBase.Internal.ByteReader.GetStringUtf8(Handle, out strNative);
             
-            str = ((GLib.Internal.Utf8StringArrayNullTerminatedHandle)strNative).ConvertToStringArray() ?? throw new Exception("Unexpected null value");
+            str = strNative.ConvertToString() ?? throw new Exception("Unexpected null value");
             return result;
         }
 
@@ -484,13 +484,13 @@ namespace GstBase
             return result;
         }
 
-        public bool PeekStringUtf8(out string[] str)
+        public bool PeekStringUtf8(out string str)
         {
             
-            GLib.Internal.Utf8StringArrayNullTerminatedUnownedHandle strNative;
+            GLib.Internal.NullableUtf8StringUnownedHandle strNative;
             var result = GstBase.Internal.ByteReader.PeekStringUtf8(Handle, out strNative);
             
-            str = ((GLib.Internal.Utf8StringArrayNullTerminatedHandle)strNative).ConvertToStringArray() ?? throw new Exception("Unexpected null value");
+            str = strNative.ConvertToString() ?? throw new Exception("Unexpected null value");
             return result;
         }
 

@@ -126,26 +126,26 @@ namespace GstBase
         }
 
         /// <summary>
-        /// Only the native callback is registered, with no user data, so func_wrapper must stay
-        /// reachable for as long as native code can call back.
+        /// Only the native callback is registered, with no user data, so func_wrapper is a Forever
+        /// handler: it roots itself and stays reachable for as long as native code can call back.
         /// </summary>
         public void SetBufferFunction(GstBase.CollectPadsBufferFunction func)
         {
-            var func_wrapper = new GstBase.Internal.CollectPadsBufferFunctionCallHandler(func);
+            var func_wrapper = new GstBase.Internal.CollectPadsBufferFunctionForeverHandler(func);
             
             GstBase.Internal.CollectPads.SetBufferFunction(Handle.DangerousGetHandle(), func_wrapper.NativeCallback, IntPtr.Zero);            
         }
 
         public void SetCompareFunction(GstBase.CollectPadsCompareFunction func)
         {
-            var func_wrapper = new GstBase.Internal.CollectPadsCompareFunctionCallHandler(func);
+            var func_wrapper = new GstBase.Internal.CollectPadsCompareFunctionForeverHandler(func);
             
             GstBase.Internal.CollectPads.SetCompareFunction(Handle.DangerousGetHandle(), func_wrapper.NativeCallback, IntPtr.Zero);            
         }
 
         public void SetEventFunction(GstBase.CollectPadsEventFunction func)
         {
-            var func_wrapper = new GstBase.Internal.CollectPadsEventFunctionCallHandler(func);
+            var func_wrapper = new GstBase.Internal.CollectPadsEventFunctionForeverHandler(func);
             
             GstBase.Internal.CollectPads.SetEventFunction(Handle.DangerousGetHandle(), func_wrapper.NativeCallback, IntPtr.Zero);            
         }
@@ -153,7 +153,7 @@ namespace GstBase
         [Version("1.4")]
         public void SetFlushFunction(GstBase.CollectPadsFlushFunction func)
         {
-            var func_wrapper = new GstBase.Internal.CollectPadsFlushFunctionCallHandler(func);
+            var func_wrapper = new GstBase.Internal.CollectPadsFlushFunctionForeverHandler(func);
             
             GstBase.Internal.CollectPads.SetFlushFunction(Handle.DangerousGetHandle(), func_wrapper.NativeCallback, IntPtr.Zero);            
         }
@@ -169,14 +169,14 @@ namespace GstBase
 
         public void SetFunction(GstBase.CollectPadsFunction func)
         {
-            var func_wrapper = new GstBase.Internal.CollectPadsFunctionCallHandler(func);
+            var func_wrapper = new GstBase.Internal.CollectPadsFunctionForeverHandler(func);
             
             GstBase.Internal.CollectPads.SetFunction(Handle.DangerousGetHandle(), func_wrapper.NativeCallback, IntPtr.Zero);            
         }
 
         public void SetQueryFunction(GstBase.CollectPadsQueryFunction func)
         {
-            var func_wrapper = new GstBase.Internal.CollectPadsQueryFunctionCallHandler(func);
+            var func_wrapper = new GstBase.Internal.CollectPadsQueryFunctionForeverHandler(func);
             
             GstBase.Internal.CollectPads.SetQueryFunction(Handle.DangerousGetHandle(), func_wrapper.NativeCallback, IntPtr.Zero);            
         }

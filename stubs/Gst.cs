@@ -197,6 +197,15 @@ namespace Gst.Internal
         public static extern nint Make([MarshalAs(UnmanagedType.LPUTF8Str)] string factoryname, [MarshalAs(UnmanagedType.LPUTF8Str)] string name);
     }
 
+    public static class Buffer
+    {
+        [DllImport("libgstreamer-1.0.so.0", EntryPoint = "gst_buffer_get_size")]
+        public static extern nuint GetSize(BufferHandle buffer);
+
+        [DllImport("libgstreamer-1.0.so.0", EntryPoint = "gst_buffer_extract")]
+        public static extern nuint Extract(BufferHandle buffer, nuint offset, nint dest, nuint size);
+    }
+
     public class ObjectHandle : GObject.Internal.ObjectHandle
     {
         public ObjectHandle(nint handle, bool ownsHandle) : base(handle, ownsHandle)

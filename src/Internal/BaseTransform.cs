@@ -191,3 +191,87 @@ public class BaseTransformPrivateOwnedHandle : BaseTransformPrivateHandle
         throw new System.NotSupportedException("Can't free this handle");
     }
 }
+
+/// <include file="Documentation/Internal/BaseTransform.xml" path="doc/member[@name='BaseTransformClass.BaseTransformClassData']/*" />
+[StructLayout(LayoutKind.Sequential, Size = 816)]
+public struct BaseTransformClassData
+{
+}
+
+/// <include file="Documentation/Internal/BaseTransform.xml" path="doc/member[@name='BaseTransformClass.BaseTransformClassHandle']/*" />
+public abstract class BaseTransformClassHandle : SafeHandle
+{
+    /// <inheritdoc/>
+    public sealed override bool IsInvalid => handle == nint.Zero;
+
+    /// <inheritdoc/>
+    protected BaseTransformClassHandle(bool ownsHandle) : base(nint.Zero, ownsHandle)
+    {
+    }
+
+    /// <inheritdoc/>
+    public bool Equals(BaseTransformClassHandle? other)
+    {
+        if (other is null)
+            return false;
+
+        if (other == this)
+            return true;
+
+        return handle.Equals(other.handle);
+    }
+
+    /// <inheritdoc/>
+    public override bool Equals(object? obj)
+    {
+        if (obj == this)
+            return true;
+
+        return obj is BaseTransformClassHandle other && Equals(other);
+    }
+
+    /// <inheritdoc/>
+    public override int GetHashCode()
+    {
+        return handle.GetHashCode();
+    }
+}
+
+/// <include file="Documentation/Internal/BaseTransform.xml" path="doc/member[@name='BaseTransformClass.BaseTransformClassHandle']/*" />
+public class BaseTransformClassOwnedHandle : BaseTransformClassHandle
+{
+    /// <include file="Documentation/Internal/BaseTransform.xml" path="doc/member[@name='BaseTransformClass.BaseTransformClass.BaseTransformClassOwnedHandle.#ctor']/*" />
+    public BaseTransformClassOwnedHandle(nint ptr) : base(true)
+    {
+        SetHandle(ptr);
+    }
+
+    /// <include file="Documentation/Internal/BaseTransform.xml" path="doc/member[@name='BaseTransformClass.Create']/*" />
+    public static BaseTransformClassOwnedHandle Create()
+    {
+        var len     = Marshal.SizeOf<BaseTransformClassData>();
+        var handle  = GLib.Functions.Malloc((nuint) len);
+        var structure = new BaseTransformClassData();
+        Marshal.StructureToPtr(structure, handle, false);
+        return new BaseTransformClassOwnedHandle(handle);
+    }
+
+    /// <inheritdoc/>
+    protected sealed override bool ReleaseHandle()
+    {
+        GLib.Functions.Free(handle);
+        return true;
+    }
+}
+
+/// <include file="Documentation/Internal/BaseTransform.xml" path="doc/member[@name='BaseTransformClass.BaseTransformClassArrayHandle']/*" />
+public abstract class BaseTransformClassArrayHandle : SafeHandle
+{
+    /// <inheritdoc/>
+    public sealed override bool IsInvalid => handle == nint.Zero;
+
+    /// <inheritdoc/>
+    protected BaseTransformClassArrayHandle(bool ownsHandle) : base(nint.Zero, ownsHandle)
+    {
+    }
+}

@@ -94,7 +94,7 @@ public abstract class BitReaderHandle : SafeHandle
     }
 
     /// <include file="Documentation/Internal/BitReader.xml" path="doc/member[@name='BitReader.Data']/*" />
-    public byte[] GetData()
+    public nint GetData()
     {
         // Every accessor reads the native struct directly, so a closed or zero handle would
         // dereference freed or null memory; the guard turns that into a managed exception.
@@ -105,7 +105,7 @@ public abstract class BitReaderHandle : SafeHandle
         return Marshal.PtrToStructure<BitReaderData>(handle).Data;
     }
     /// <include file="Documentation/Internal/BitReader.xml" path="doc/member[@name='BitReader.Data']/*" />
-    public void SetData(byte[] value)
+    public void SetData(nint value)
     {
         if (IsClosed || IsInvalid)
             throw new System.InvalidOperationException("Handle is closed or invalid");

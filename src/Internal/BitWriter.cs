@@ -33,11 +33,16 @@ public class BitWriter
 
     /// <include file="Documentation/Internal/BitWriter.xml" path="doc/member[@name='BitWriter.GetData']/*" />
     [DllImport("GstBase", EntryPoint = "gst_bit_writer_get_data")]
-    public static extern byte[] GetData(BitWriterHandle bitwriter);
+    public static extern nint GetData(BitWriterHandle bitwriter);
 
     /// <include file="Documentation/Internal/BitWriter.xml" path="doc/member[@name='BitWriter.GetRemaining']/*" />
-    [DllImport("GstBase", EntryPoint = "gst_bit_writer_get_remaining")]
-    public static extern uint GetRemaining(BitWriterHandle bitwriter);
+    public static uint GetRemaining(BitWriterHandle bitwriter)
+    {
+        // libgstbase exports no gst_bit_writer_get_remaining (its header has it inline only), so
+        // this reads what that inline reads.
+        var structure = Marshal.PtrToStructure<BitWriterData>(bitwriter.DangerousGetHandle());
+        return structure.BitSize < structure.BitCapacity ? structure.BitCapacity - structure.BitSize : 0;
+    }
 
     /// <include file="Documentation/Internal/BitWriter.xml" path="doc/member[@name='BitWriter.GetSize']/*" />
     [DllImport("GstBase", EntryPoint = "gst_bit_writer_get_size")]
@@ -85,7 +90,7 @@ public class BitWriter
 
     /// <include file="Documentation/Internal/BitWriter.xml" path="doc/member[@name='BitWriter.ResetAndGetData']/*" />
     [DllImport("GstBase", EntryPoint = "gst_bit_writer_reset_and_get_data")]
-    public static extern byte[] ResetAndGetData(BitWriterHandle bitwriter);
+    public static extern nint ResetAndGetData(BitWriterHandle bitwriter);
 
     /// <include file="Documentation/Internal/BitWriter.xml" path="doc/member[@name='BitWriter.SetPos']/*" />
     [DllImport("GstBase", EntryPoint = "gst_bit_writer_set_pos")]

@@ -20,27 +20,27 @@ namespace GstBase.Internal
 		/// view into the reader's own buffer.
 		/// </summary>
 		[System.Runtime.InteropServices.DllImport("GstBase", EntryPoint="gst_byte_reader_dup_data")]
-		public static extern bool DupData(GstBase.Internal.ByteReaderHandle reader, out uint size, out byte[] val);
+		public static extern bool DupData(GstBase.Internal.ByteReaderHandle reader, uint size, out nint val);
 	
 		[System.Runtime.InteropServices.DllImport("GstBase", EntryPoint="gst_byte_reader_dup_string_utf16")]
-		public static extern bool DupStringUtf16(GstBase.Internal.ByteReaderHandle reader, out ushort[] str);
+		public static extern bool DupStringUtf16(GstBase.Internal.ByteReaderHandle reader, out nint str);
 	
 		[System.Runtime.InteropServices.DllImport("GstBase", EntryPoint="gst_byte_reader_dup_string_utf32")]
-		public static extern bool DupStringUtf32(GstBase.Internal.ByteReaderHandle reader, out uint[] str);
+		public static extern bool DupStringUtf32(GstBase.Internal.ByteReaderHandle reader, out nint str);
 	
 		/// <summary>
 		/// The string comes back in an owned handle, so releasing that handle frees the native
 		/// copy.
 		/// </summary>
 		[System.Runtime.InteropServices.DllImport("GstBase", EntryPoint="gst_byte_reader_dup_string_utf8")]
-		public static extern bool DupStringUtf8(GstBase.Internal.ByteReaderHandle reader, out GLib.Internal.Utf8StringArrayNullTerminatedOwnedHandle str);
+		public static extern bool DupStringUtf8(GstBase.Internal.ByteReaderHandle reader, out GLib.Internal.NullableUtf8StringOwnedHandle str);
 	
 		/// <summary>
 		/// Get calls advance the read position by the size of the value read. On failure they
 		/// return false and the position stays where it was.
 		/// </summary>
 		[System.Runtime.InteropServices.DllImport("GstBase", EntryPoint="gst_byte_reader_get_data")]
-		public static extern bool GetData(GstBase.Internal.ByteReaderHandle reader, out uint size, out byte[] val);
+		public static extern bool GetData(GstBase.Internal.ByteReaderHandle reader, uint size, out nint val);
 	
 		[System.Runtime.InteropServices.DllImport("GstBase", EntryPoint="gst_byte_reader_get_float32_be")]
 		public static extern bool GetFloat32Be(GstBase.Internal.ByteReaderHandle reader, out float val);
@@ -101,7 +101,7 @@ namespace GstBase.Internal
 		/// reader's buffer and must not be freed or used after that buffer is gone.
 		/// </summary>
 		[System.Runtime.InteropServices.DllImport("GstBase", EntryPoint="gst_byte_reader_get_string_utf8")]
-		public static extern bool GetStringUtf8(GstBase.Internal.ByteReaderHandle reader, out GLib.Internal.Utf8StringArrayNullTerminatedUnownedHandle str);
+		public static extern bool GetStringUtf8(GstBase.Internal.ByteReaderHandle reader, out GLib.Internal.NullableUtf8StringUnownedHandle str);
 	
 		/// <summary>
 		/// The sub reader handle must already point to writable reader memory, because the native
@@ -166,7 +166,7 @@ namespace GstBase.Internal
 		/// unchanged.
 		/// </summary>
 		[System.Runtime.InteropServices.DllImport("GstBase", EntryPoint="gst_byte_reader_peek_data")]
-		public static extern bool PeekData(GstBase.Internal.ByteReaderHandle reader, out uint size, out byte[] val);
+		public static extern bool PeekData(GstBase.Internal.ByteReaderHandle reader, uint size, out nint val);
 	
 		[System.Runtime.InteropServices.DllImport("GstBase", EntryPoint="gst_byte_reader_peek_float32_be")]
 		public static extern bool PeekFloat32Be(GstBase.Internal.ByteReaderHandle reader, out float val);
@@ -208,7 +208,7 @@ namespace GstBase.Internal
 		public static extern bool PeekInt8(GstBase.Internal.ByteReaderHandle reader, out sbyte val);
 	
 		[System.Runtime.InteropServices.DllImport("GstBase", EntryPoint="gst_byte_reader_peek_string_utf8")]
-		public static extern bool PeekStringUtf8(GstBase.Internal.ByteReaderHandle reader, out GLib.Internal.Utf8StringArrayNullTerminatedUnownedHandle str);
+		public static extern bool PeekStringUtf8(GstBase.Internal.ByteReaderHandle reader, out GLib.Internal.NullableUtf8StringUnownedHandle str);
 	
 		[System.Runtime.InteropServices.DllImport("GstBase", EntryPoint="gst_byte_reader_peek_sub_reader")]
 		[Version("1.6")]

@@ -18,7 +18,7 @@ namespace GstBase.Internal
 		}
 
 		// Get/Set methods for fields
-		public byte[] GetData()
+		public nint GetData()
 		{
 			if (IsClosed || IsInvalid)
 			{
@@ -31,7 +31,7 @@ namespace GstBase.Internal
 			return raw.Data;
 		}
 
-		public void SetData(byte[] value)
+		public void SetData(nint value)
 		{
 			if (IsClosed || IsInvalid)
 			{

@@ -45,8 +45,29 @@ namespace GstBase.Internal
 		[System.Runtime.InteropServices.DllImport("GstBase", EntryPoint="gst_byte_writer_init_with_size")]
 		public static extern void InitWithSize(GstBase.Internal.ByteWriterHandle writer, uint size, bool @fixed);
 	
-		[System.Runtime.InteropServices.DllImport("GstBase", EntryPoint="gst_byte_writer_put_buffer")]
-		public static extern bool PutBuffer(GstBase.Internal.ByteWriterHandle writer, Gst.Internal.BufferHandle buffer, nuint offset, nint size);
+		/// <summary>
+		/// libgstbase exports no gst_byte_writer_put_buffer (its header has it inline only), so this
+		/// does what that inline does: a size of -1 takes the rest of the buffer from offset, then
+		/// room is made and the bytes are copied in at the position.
+		/// </summary>
+		public static bool PutBuffer(GstBase.Internal.ByteWriterHandle writer, Gst.Internal.BufferHandle buffer, nuint offset, nint size)
+		{
+			if (size == -1)
+			{
+				size = (nint) Gst.Internal.Buffer.GetSize(buffer);
+				if (offset >= (nuint) size)
+					return true;
+				size -= (nint) offset;
+			}
+			if (!EnsureFreeSpace(writer, (uint) size))
+				return false;
+			var parent = writer.GetParent();
+			Gst.Internal.Buffer.Extract(buffer, offset, parent.Data + (nint) parent.Byte, (nuint) size);
+			parent.Byte += (uint) size;
+			parent.Size = Math.Max(parent.Size, parent.Byte);
+			writer.SetParent(parent);
+			return true;
+		}
 	
 		[System.Runtime.InteropServices.DllImport("GstBase", EntryPoint="gst_byte_writer_put_data")]
 		public static extern bool PutData(GstBase.Internal.ByteWriterHandle writer, ref byte data, uint size);
@@ -141,6 +162,6 @@ namespace GstBase.Internal
 		public static extern Gst.Internal.BufferOwnedHandle ResetAndGetBuffer(GstBase.Internal.ByteWriterHandle writer);
 	
 		[System.Runtime.InteropServices.DllImport("GstBase", EntryPoint="gst_byte_writer_reset_and_get_data")]
-		public static extern byte[] ResetAndGetData(GstBase.Internal.ByteWriterHandle writer);
+		public static extern nint ResetAndGetData(GstBase.Internal.ByteWriterHandle writer);
 	}
 }

@@ -216,4 +216,101 @@ namespace GstBase.Internal {
 	}
 	public class CollectPadsClass {
 	}
+
+	public class CollectPadsFunctionForeverHandler
+	{
+		GstBase.CollectPadsFunction managedCallback;
+		GCHandle gch;
+		public CollectPadsFunction NativeCallback;
+
+		public CollectPadsFunctionForeverHandler (GstBase.CollectPadsFunction managed)
+		{
+			this.managedCallback = managed;
+			gch = GCHandle.Alloc (this);
+			NativeCallback = (pads, userData) => {
+				var pads_ = (GstBase.CollectPads)GObject.Internal.InstanceWrapper.WrapHandle<GstBase.CollectPads>(pads, false);
+				return managedCallback (pads_);
+			};
+		}
+	}
+
+	public class CollectPadsCompareFunctionForeverHandler
+	{
+		GstBase.CollectPadsCompareFunction managedCallback;
+		GCHandle gch;
+		public CollectPadsCompareFunction NativeCallback;
+
+		public CollectPadsCompareFunctionForeverHandler (GstBase.CollectPadsCompareFunction managed)
+		{
+			this.managedCallback = managed;
+			gch = GCHandle.Alloc (this);
+			NativeCallback = (pads, data1, timestamp1, data2, timestamp2, userData) => {
+				var pads_ = (GstBase.CollectPads)GObject.Internal.InstanceWrapper.WrapHandle<GstBase.CollectPads>(pads, false);
+				var data1_dataOwnedHandle = new CollectDataUnownedHandle (data1).Copy ();
+				var data1_data = new GstBase.CollectData (data1_dataOwnedHandle);
+				var data2_dataOwnedHandle = new CollectDataUnownedHandle (data2).Copy ();
+				var data2_data = new GstBase.CollectData (data2_dataOwnedHandle);
+				return managedCallback (pads_, data1_data, (Gst.ClockTime) timestamp1, data2_data, (Gst.ClockTime) timestamp2);
+			};
+		}
+	}
+
+	public class CollectPadsEventFunctionForeverHandler
+	{
+		GstBase.CollectPadsEventFunction managedCallback;
+		GCHandle gch;
+		public CollectPadsEventFunction NativeCallback;
+
+		public CollectPadsEventFunctionForeverHandler (GstBase.CollectPadsEventFunction managed)
+		{
+			this.managedCallback = managed;
+			gch = GCHandle.Alloc (this);
+			NativeCallback = (pads, pad, @event, userData) => {
+				var pads_ = (GstBase.CollectPads)GObject.Internal.InstanceWrapper.WrapHandle<GstBase.CollectPads>(pads, false);
+				var pad_dataOwnedHandle = new CollectDataUnownedHandle (pad).Copy ();
+				var pad_data = new GstBase.CollectData (pad_dataOwnedHandle);
+				// The event is wrapped unowned: native code hands its reference to this function,
+				// and EventDefault consumes it, so the managed Event must not drop it again.
+				var event_ = new Gst.Event (new EventHandle (@event, false));
+				return managedCallback (pads_, pad_data, event_);
+			};
+		}
+	}
+
+	public class CollectPadsQueryFunctionForeverHandler
+	{
+		GstBase.CollectPadsQueryFunction managedCallback;
+		GCHandle gch;
+		public CollectPadsQueryFunction NativeCallback;
+
+		public CollectPadsQueryFunctionForeverHandler (GstBase.CollectPadsQueryFunction managed)
+		{
+			this.managedCallback = managed;
+			gch = GCHandle.Alloc (this);
+			NativeCallback = (pads, pad, query, userData) => {
+				var pads_ = (GstBase.CollectPads)GObject.Internal.InstanceWrapper.WrapHandle<GstBase.CollectPads>(pads, false);
+				var pad_dataOwnedHandle = new CollectDataUnownedHandle (pad).Copy ();
+				var pad_data = new GstBase.CollectData (pad_dataOwnedHandle);
+				var query_ = new Gst.Query (new QueryHandle (query, false));
+				return managedCallback (pads_, pad_data, query_);
+			};
+		}
+	}
+
+	public class CollectPadsFlushFunctionForeverHandler
+	{
+		GstBase.CollectPadsFlushFunction managedCallback;
+		GCHandle gch;
+		public CollectPadsFlushFunction NativeCallback;
+
+		public CollectPadsFlushFunctionForeverHandler (GstBase.CollectPadsFlushFunction managed)
+		{
+			this.managedCallback = managed;
+			gch = GCHandle.Alloc (this);
+			NativeCallback = (pads, userData) => {
+				var pads_ = (GstBase.CollectPads)GObject.Internal.InstanceWrapper.WrapHandle<GstBase.CollectPads>(pads, false);
+				managedCallback (pads_);
+			};
+		}
+	}
 }
