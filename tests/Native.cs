@@ -19,8 +19,6 @@ namespace GstBase.Tests
 
         [DllImport(Gst)] static extern nint gst_buffer_new_allocate(nint allocator, nuint size, nint parameters);
         [DllImport(Gst)] static extern nuint gst_buffer_fill(nint buffer, nuint offset, byte[] src, nuint size);
-        [DllImport(Gst)] static extern nuint gst_buffer_get_size(nint buffer);
-        [DllImport(Gst)] static extern nuint gst_buffer_extract(nint buffer, nuint offset, byte[] dest, nuint size);
         [DllImport(Gst)] static extern nint gst_parse_launch([MarshalAs(UnmanagedType.LPUTF8Str)] string description, out nint error);
         [DllImport(Gst)] public static extern int gst_element_set_state(nint element, int state);
         [DllImport(Gst)] public static extern int gst_element_get_state(nint element, out int state, out int pending, ulong timeout);
@@ -40,9 +38,8 @@ namespace GstBase.Tests
 
         public static byte[] Bytes(global::Gst.Buffer buffer)
         {
-            var ptr = buffer.Handle.DangerousGetHandle();
-            var bytes = new byte[(int) gst_buffer_get_size(ptr)];
-            gst_buffer_extract(ptr, 0, bytes, (nuint) bytes.Length);
+            var bytes = GC.AllocateArray<byte>((int) global::Gst.Internal.Buffer.GetSize(buffer.Handle), pinned: true);
+            global::Gst.Internal.Buffer.Extract(buffer.Handle, 0, Marshal.UnsafeAddrOfPinnedArrayElement(bytes, 0), (nuint) bytes.Length);
             return bytes;
         }
 

@@ -6,7 +6,7 @@ using System.Runtime.InteropServices;
 /// <summary>
 /// Raw P/Invoke entry points for the native parser frame record.
 /// </summary>
-public unsafe class BaseParseFrame
+public class BaseParseFrame
 {
     [System.Runtime.InteropServices.DllImport("GstBase", EntryPoint="gst_base_parse_frame_get_type")]
     public static extern nuint GetGType();
