@@ -59,9 +59,7 @@ namespace GstBase
             GLib.Internal.NullableUtf8StringOwnedHandle strNative;
             var result = GstBase.Internal.ByteReader.DupStringUtf8(Handle, out strNative);
             
-            // A null native result throws here even when the call returned false, so check for an
-            // exception as well as the result.
-            str = strNative.ConvertToString() ?? throw new Exception("Unexpected null value");
+            str = strNative.ConvertToString();
             return result;
         }
 
@@ -231,7 +229,7 @@ namespace GstBase
             GLib.Internal.NullableUtf8StringUnownedHandle strNative;
             var result = GstBase.Internal.ByteReader.GetStringUtf8(Handle, out strNative);
             
-            str = strNative.ConvertToString() ?? throw new Exception("Unexpected null value");
+            str = strNative.ConvertToString();
             return result;
         }
 
@@ -490,7 +488,7 @@ namespace GstBase
             GLib.Internal.NullableUtf8StringUnownedHandle strNative;
             var result = GstBase.Internal.ByteReader.PeekStringUtf8(Handle, out strNative);
             
-            str = strNative.ConvertToString() ?? throw new Exception("Unexpected null value");
+            str = strNative.ConvertToString();
             return result;
         }
 

@@ -150,9 +150,9 @@ namespace GstBase.Tests
 
             // "zz" has no terminator: the calls fail and the native side leaves no string.
             Assert.False(r.SkipStringUtf8());
-            Assert.Throws<Exception>(() => r.GetStringUtf8(out _));
-            Assert.Throws<Exception>(() => r.PeekStringUtf8(out _));
-            Assert.Throws<Exception>(() => r.DupStringUtf8(out _));
+            Assert.False(r.GetStringUtf8(out _));
+            Assert.False(r.PeekStringUtf8(out _));
+            Assert.False(r.DupStringUtf8(out _));
             Assert.Equal(22u, r.GetPos());
         }
 

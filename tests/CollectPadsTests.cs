@@ -218,7 +218,13 @@ namespace GstBase.Tests
         public void EventAndQueryFunctionsHandOnToTheDefaults()
         {
             var pads = CollectPads.New();
-            var (_, pa, _) = Add(pads, "a");
+            var (_, pa, da) = Add(pads, "a");
+            var collected = new List<nint>();
+            pads.SetFunction(p =>
+            {
+                collected.Add(da.GetBuffer());
+                return FlowReturn.Eos;
+            });
             var events = new List<(int Type, bool Handled)>();
             pads.SetEventFunction((p, data, @event) =>
             {
@@ -236,6 +242,8 @@ namespace GstBase.Tests
             });
             pads.Start();
             Begin(pa);
+            // The default stores the segment in the pad's own record, not in a copy.
+            Assert.Equal(Format.Time, da.GetSegment().Format);
 
             // The test holds two references to each (the query's second once it is answered, as it
             // must be writable till then), so one unref too many by a wrapper would not free them.
@@ -259,6 +267,8 @@ namespace GstBase.Tests
             pads.Stop();
 
             Assert.Equal(new[] { (StreamStart, true), (SegmentEvent, true), (CustomDownstreamOob, true), (Eos, true) }, events);
+            // EOS on every pad runs the collect function once more, with nothing queued.
+            Assert.Equal(new nint[] { 0 }, collected);
             Assert.Equal(1, queries);
             Assert.False(seekable);
             Assert.Equal((2, 2), (customRefs, seekingRefs));

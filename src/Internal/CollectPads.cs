@@ -267,12 +267,16 @@ namespace GstBase.Internal {
 			gch = GCHandle.Alloc (this);
 			NativeCallback = (pads, pad, @event, userData) => {
 				var pads_ = (GstBase.CollectPads)GObject.Internal.InstanceWrapper.WrapHandle<GstBase.CollectPads>(pads, false);
-				var pad_dataOwnedHandle = new CollectDataUnownedHandle (pad).Copy ();
+				// The pad's own record is handed on, not a copy, so EventDefault's segment and EOS
+				// state reach it. The pad owns it, so the handle is made invalid before it could free it.
+				var pad_dataOwnedHandle = new CollectDataOwnedHandle (pad);
 				var pad_data = new GstBase.CollectData (pad_dataOwnedHandle);
 				// The event is wrapped unowned: native code hands its reference to this function,
 				// and EventDefault consumes it, so the managed Event must not drop it again.
 				var event_ = new Gst.Event (new EventHandle (@event, false));
-				return managedCallback (pads_, pad_data, event_);
+				var __result = managedCallback (pads_, pad_data, event_);
+				pad_dataOwnedHandle.SetHandleAsInvalid ();
+				return __result;
 			};
 		}
 	}
