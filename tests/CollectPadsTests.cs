@@ -147,6 +147,8 @@ namespace GstBase.Tests
                 // Nothing was popped, so collection must stop here or it would run again.
                 return FlowReturn.Eos;
             });
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
             pads.Start();
             Begin(pa, Format.Bytes);
             Begin(pb, Format.Bytes);
