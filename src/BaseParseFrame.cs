@@ -33,7 +33,7 @@ namespace GstBase
             return new BaseParseFrame(GstBase.Internal.BaseParseFrame.New(buffer.Handle, flags, overhead));
         }
 
-        public static new GObject.Type GetGType()
+        public static GObject.Type GetGType()
         {
             return (GObject.Type)GstBase.Internal.BaseParseFrame.GetGType();
         }

@@ -88,7 +88,7 @@ public abstract class BaseTransformPrivateHandle : SafeHandle
     }
 
     /// <inheritdoc cref="GetOwnedCopy{T}"/>
-    public new BaseTransformPrivateOwnedHandle OwnedCopy()
+    public BaseTransformPrivateOwnedHandle OwnedCopy()
     {
         // This private data handle has no known size or copy function, so both copy forms are
         // refused rather than producing a partial copy.
@@ -96,7 +96,7 @@ public abstract class BaseTransformPrivateHandle : SafeHandle
     }
 
     /// <inheritdoc cref="GetUnownedCopy{T}"/>
-    public new BaseTransformPrivateUnownedHandle UnownedCopy()
+    public BaseTransformPrivateUnownedHandle UnownedCopy()
     {
         throw new NotSupportedException("Can't create a copy of this handle");
     }

@@ -310,7 +310,7 @@ public class BitReaderArrayUnownedHandle : BitReaderArrayHandle
     private int length;
 
     /// <include file="Documentation/Internal/BitReader.xml" path="doc/member[@name='BitReader.BitReader.NullHandle']/*" />
-    public static new BitReaderArrayUnownedHandle NullHandle => nullHandle ?? (nullHandle = new BitReaderArrayUnownedHandle());
+    public static BitReaderArrayUnownedHandle NullHandle => nullHandle ?? (nullHandle = new BitReaderArrayUnownedHandle());
 
     internal BitReaderArrayUnownedHandle() : base(false)
     {
@@ -324,7 +324,7 @@ public class BitReaderArrayUnownedHandle : BitReaderArrayHandle
     }
 
     /// <inheritdoc cref="GetArray{T}(int?)" />
-    public new GstBase.BitReader[] ToArray(int length)
+    public GstBase.BitReader[] ToArray(int length)
     {
         // Turns the null returned for an invalid handle into an exception, for callers that need a
         // value.
@@ -332,7 +332,7 @@ public class BitReaderArrayUnownedHandle : BitReaderArrayHandle
     }
 
     /// <inheritdoc cref="GetNullableArray{T}(int?)" />
-    public new GstBase.BitReader[]? ToNullableArray(int length)
+    public GstBase.BitReader[]? ToNullableArray(int length)
     {
         if (IsInvalid)
             return null;

@@ -284,7 +284,7 @@ public class BitWriterArrayUnownedHandle : BitWriterArrayHandle
     private int length;
 
     /// <include file="Documentation/Internal/BitWriter.xml" path="doc/member[@name='BitWriter.BitWriter.NullHandle']/*" />
-    public static new BitWriterArrayUnownedHandle NullHandle => nullHandle ?? (nullHandle = new BitWriterArrayUnownedHandle());
+    public static BitWriterArrayUnownedHandle NullHandle => nullHandle ?? (nullHandle = new BitWriterArrayUnownedHandle());
 
     internal BitWriterArrayUnownedHandle() : base(false)
     {
@@ -298,13 +298,13 @@ public class BitWriterArrayUnownedHandle : BitWriterArrayHandle
     }
 
     /// <inheritdoc cref="GetArray{T}(int?)" />
-    public new GstBase.BitWriter[] ToArray(int length)
+    public GstBase.BitWriter[] ToArray(int length)
     {
         return ToNullableArray(length) ?? throw new InvalidOperationException("Handle is invalid");
     }
 
     /// <inheritdoc cref="GetNullableArray{T}(int?)" />
-    public new GstBase.BitWriter[]? ToNullableArray(int length)
+    public GstBase.BitWriter[]? ToNullableArray(int length)
     {
         if (IsInvalid)
             return null;
