@@ -20,10 +20,10 @@ namespace GstBase
         }
 
         /// <summary>
-        /// Allocates the frame from managed memory through the managed-handle factory, then casts
-        /// it to the owned handle type.
+        /// Allocates the frame from managed memory through the managed-handle factory, whose handle
+        /// is an owned handle.
         /// </summary>
-        public BaseParseFrame() : this((GstBase.Internal.BaseParseFrameOwnedHandle)GstBase.Internal.BaseParseFrameManagedHandle.Create())
+        public BaseParseFrame() : this(GstBase.Internal.BaseParseFrameManagedHandle.Create())
         {
         }
 

@@ -20,7 +20,7 @@ namespace GstBase
             return CreateIntern(result, true);
         }
 
-        public CollectPads (GstBase.Internal.CollectPadsHandle handle) : base((Gst.Internal.ObjectHandle)handle)
+        public CollectPads (GstBase.Internal.CollectPadsHandle handle) : base(handle)
         {
         }
 
